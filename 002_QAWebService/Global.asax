@@ -1,0 +1,1 @@
+<%@ Application Inherits="QA_WebService.Global" %>

@@ -1,0 +1,1 @@
+<%@ WebService Class="QA_WebService.QA_Server" %>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="Quiz_WebService.Global" %>

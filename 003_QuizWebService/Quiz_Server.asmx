@@ -1,0 +1,1 @@
+<%@ WebService Class="Quiz_WebService.Quiz_Server" %>

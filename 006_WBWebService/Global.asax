@@ -1,0 +1,1 @@
+<%@ Application Inherits="WB_WebService.Global" %>

@@ -1,0 +1,1 @@
+<%@ WebService Class="WB_WebService.WB_Server" %>

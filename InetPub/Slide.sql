@@ -1,0 +1,2 @@
+CREATE TABLE SlideData (ClassID INTEGER, SlideID INTEGER, PageNum INTEGER, FileType INTEGER);
+INSERT INTO SlideData VALUES (1, 0, 0, 0);
