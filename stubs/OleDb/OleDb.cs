@@ -143,29 +143,23 @@ namespace System.Data.OleDb
 
 		internal OleDbDataReader(DbDataReader reader) { this.reader = reader; }
 
-		// Jet's integers are 32-bit: SQLite's 64-bit ones (AutoNumber keys, MAX(), Count()) come back as Int32.
-		public override object GetValue(int i) { object value = reader.GetValue(i); return value is long ? (object)(int)(long)value : value; }
+		// Jet's integers are 32-bit and the code casts (int)row[i]: SQLite's 64-bit columns fill as Int32.
 		public override Type GetFieldType(int i) { Type type = reader.GetFieldType(i); return type == typeof(long) ? typeof(int) : type; }
-		public override int GetValues(object[] values)
-		{
-			int count = Math.Min(values.Length, FieldCount);
-			for (int i = 0; i < count; i++)
-				values[i] = GetValue(i);
-			return count;
-		}
+		public override int GetInt32(int i) => reader.GetInt32(i);
+		public override object GetValue(int i) => reader.GetValue(i);
+		public override int GetValues(object[] values) => reader.GetValues(values);
 		public override object this[int i] => GetValue(i);
 		public override object this[string name] => GetValue(GetOrdinal(name));
-		public override bool GetBoolean(int i) => Convert.ToBoolean(GetValue(i));
-		public override byte GetByte(int i) => Convert.ToByte(GetValue(i));
-		public override char GetChar(int i) => Convert.ToChar(GetValue(i));
-		public override DateTime GetDateTime(int i) => Convert.ToDateTime(GetValue(i));
-		public override decimal GetDecimal(int i) => Convert.ToDecimal(GetValue(i));
-		public override double GetDouble(int i) => Convert.ToDouble(GetValue(i));
-		public override float GetFloat(int i) => Convert.ToSingle(GetValue(i));
-		public override short GetInt16(int i) => Convert.ToInt16(GetValue(i));
-		public override int GetInt32(int i) => Convert.ToInt32(GetValue(i));
-		public override long GetInt64(int i) => Convert.ToInt64(GetValue(i));
-		public override string GetString(int i) => (string)GetValue(i);
+		public override bool GetBoolean(int i) => reader.GetBoolean(i);
+		public override byte GetByte(int i) => reader.GetByte(i);
+		public override char GetChar(int i) => reader.GetChar(i);
+		public override DateTime GetDateTime(int i) => reader.GetDateTime(i);
+		public override decimal GetDecimal(int i) => reader.GetDecimal(i);
+		public override double GetDouble(int i) => reader.GetDouble(i);
+		public override float GetFloat(int i) => reader.GetFloat(i);
+		public override short GetInt16(int i) => reader.GetInt16(i);
+		public override long GetInt64(int i) => reader.GetInt64(i);
+		public override string GetString(int i) => reader.GetString(i);
 		public override Guid GetGuid(int i) => reader.GetGuid(i);
 		public override long GetBytes(int i, long fieldOffset, byte[] buffer, int bufferOffset, int length) => reader.GetBytes(i, fieldOffset, buffer, bufferOffset, length);
 		public override long GetChars(int i, long fieldOffset, char[] buffer, int bufferOffset, int length) => reader.GetChars(i, fieldOffset, buffer, bufferOffset, length);
