@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
 using System.IO;
-using Engworks.Ink;
 using Microsoft.Ink;
 
 
@@ -72,6 +71,8 @@ namespace Teacher
 
 			// Every finished stroke is sent to the service, erase strokes included.
 			inkPicture1.Stroke += new InkCollectorStrokeEventHandler(inkPicWB_Stroke);
+			// Polling stops while a stroke is drawn; the stroke handler turns it back on.
+			inkPicture1.MouseDown += new MouseEventHandler(inkPicWB_MouseDown);
 
 
 		}
@@ -453,8 +454,8 @@ namespace Teacher
 			// The timer stays off while the service calls run, so a slow reply cannot start a
 			// second tick that reads the same messages twice.
 			timer1.Enabled = false;
-			WB_WebService.WB_Struct updatedWB = WBService.UpdateWBMsg(wbID, wbMsgID);
-			WB_WebService.WBFigure_Struct figure = WBService.getNewFigure(wbID, figureIndex);
+			WB_WebService.WB_Server.WB_Struct updatedWB = WBService.UpdateWBMsg(wbID, wbMsgID);
+			WB_WebService.WB_Server.WBFigure_Struct figure = WBService.getNewFigure(wbID, figureIndex);
 			// A figureIndex of -1 means the service has no newer picture than the one at
 			// figureIndex.
 			if(figure.figureIndex != -1)

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Ink;
+using Teacher;
+using Xunit;
+
+namespace Tests
+{
+	// Two whiteboard windows on one board, in real forms whose timers poll the wb database.
+	public class TeacherTests
+	{
+		const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+
+		public TeacherTests()
+		{
+			Db.Fresh();
+			new WB_WebService.WB_Server().Reset();
+		}
+
+		static object Field(object owner, string name)
+		{
+			return owner.GetType().GetField(name, Hidden).GetValue(owner);
+		}
+
+		static InkPicture InkOf(WBInk window)
+		{
+			return (InkPicture)Field(window, "inkPicture1");
+		}
+
+		static List<Stroke> StrokesOf(WBInk window)
+		{
+			return (List<Stroke>)Field(InkOf(window).Ink, "strokes");
+		}
+
+		static void Mouse(WBInk window, string handler, Point point)
+		{
+			typeof(Control).GetMethod(handler, Hidden).Invoke(InkOf(window), new object[] { new MouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0) });
+		}
+
+		// Drags the mouse across the ink control as a user would.
+		static void Drag(WBInk window, params Point[] points)
+		{
+			Mouse(window, "OnMouseDown", points[0]);
+			for (int i = 1; i < points.Length; i++)
+				Mouse(window, "OnMouseMove", points[i]);
+			Mouse(window, "OnMouseUp", points[points.Length - 1]);
+		}
+
+		// Lets the windows' timers poll until the condition holds or five seconds pass.
+		static void Poll(Func<bool> done)
+		{
+			for (int i = 0; i < 100 && !done(); i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(50);
+			}
+		}
+
+		[Fact]
+		public void AStrokeReachesTheWindowThatJoinedTheBoardOnce()
+		{
+			Point[] points = { new Point(10, 10), new Point(40, 20), new Point(70, 30), new Point(100, 40) };
+			using (WBInk teacher = new WBInk("Larkin", "Math"))
+			using (WBInk student = new WBInk(1, "Amy"))
+			{
+				teacher.Show();
+				student.Show();
+				Drag(teacher, points);
+				Poll(() => StrokesOf(student).Count > 0 && (int)Field(teacher, "wbMsgID") == 1);
+				Assert.Equal(points, Assert.Single(StrokesOf(student)).GetPoints());
+				Assert.Equal(1, (int)Field(teacher, "wbMsgID"));
+				Assert.Single(StrokesOf(teacher));
+				Assert.Equal("Larkin$Amy", new WB_WebService.WB_Server().GetMemberList(1));
+			}
+		}
+
+		[Fact]
+		public void APictureLoadedInOneWindowReachesTheOther()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".bmp");
+			using (Bitmap picture = new Bitmap(20, 10))
+			{
+				picture.SetPixel(5, 5, Color.Red);
+				picture.Save(file, ImageFormat.Bmp);
+			}
+			using (WBInk teacher = new WBInk("Larkin", "Math"))
+			using (WBInk student = new WBInk(1, "Amy"))
+			{
+				teacher.Show();
+				student.Show();
+				typeof(WBInk).GetField("strFileName", Hidden).SetValue(teacher, file);
+				typeof(WBInk).GetMethod("loadPic", Hidden).Invoke(teacher, null);
+				Poll(() => InkOf(student).Image != null);
+				Bitmap received = (Bitmap)InkOf(student).Image;
+				Assert.Equal(new Size(20, 10), received.Size);
+				Assert.Equal(Color.Red.ToArgb(), received.GetPixel(5, 5).ToArgb());
+				Assert.Equal(1, (int)Field(student, "figureIndex"));
+			}
+		}
+
+		[Fact]
+		public void TheThumbnailIsAGifOfTheStrokes()
+		{
+			using (WBInk teacher = new WBInk("Larkin", "Math"))
+			{
+				Drag(teacher, new Point(10, 10), new Point(40, 20), new Point(70, 30), new Point(100, 40));
+				Bitmap gif = teacher.Thumbnail;
+				Assert.Equal(ImageFormat.Gif, gif.RawFormat);
+				Bitmap thumbnail = new Bitmap(gif);
+				Assert.Equal(Color.Black.ToArgb(), thumbnail.GetPixel(40, 20).ToArgb());
+				Assert.True(thumbnail.GetPixel(40, 35).GetBrightness() > 0.9f);
+			}
+		}
+	}
+}
