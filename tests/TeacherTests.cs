@@ -16,6 +16,7 @@ namespace Tests
 	public class TeacherTests
 	{
 		const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+		static readonly Point[] Line = { new Point(10, 10), new Point(40, 20), new Point(70, 30), new Point(100, 40) };
 
 		public TeacherTests()
 		{
@@ -65,15 +66,14 @@ namespace Tests
 		[Fact]
 		public void AStrokeReachesTheWindowThatJoinedTheBoardOnce()
 		{
-			Point[] points = { new Point(10, 10), new Point(40, 20), new Point(70, 30), new Point(100, 40) };
 			using (WBInk teacher = new WBInk("Larkin", "Math"))
 			using (WBInk student = new WBInk(1, "Amy"))
 			{
 				teacher.Show();
 				student.Show();
-				Drag(teacher, points);
+				Drag(teacher, Line);
 				Poll(() => StrokesOf(student).Count > 0 && (int)Field(teacher, "wbMsgID") == 1);
-				Assert.Equal(points, Assert.Single(StrokesOf(student)).GetPoints());
+				Assert.Equal(Line, Assert.Single(StrokesOf(student)).GetPoints());
 				Assert.Equal(1, (int)Field(teacher, "wbMsgID"));
 				Assert.Single(StrokesOf(teacher));
 				Assert.Equal("Larkin$Amy", new WB_WebService.WB_Server().GetMemberList(1));
@@ -109,7 +109,7 @@ namespace Tests
 		{
 			using (WBInk teacher = new WBInk("Larkin", "Math"))
 			{
-				Drag(teacher, new Point(10, 10), new Point(40, 20), new Point(70, 30), new Point(100, 40));
+				Drag(teacher, Line);
 				Bitmap gif = teacher.Thumbnail;
 				Assert.Equal(ImageFormat.Gif, gif.RawFormat);
 				Bitmap thumbnail = new Bitmap(gif);
