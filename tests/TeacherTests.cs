@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Net;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Microsoft.Ink;
@@ -12,8 +15,8 @@ using Xunit;
 
 namespace Tests
 {
-	// Two whiteboard windows on one board, in real forms whose timers poll the wb database.
-	public class TeacherTests
+	// Whiteboard windows in real forms whose timers poll the WB service that ./start serves on fresh databases.
+	public class TeacherTests : IDisposable
 	{
 		const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
 		static readonly Point[] Line = { new Point(10, 10), new Point(40, 20), new Point(70, 30), new Point(100, 40) };
@@ -21,7 +24,28 @@ namespace Tests
 		public TeacherTests()
 		{
 			Db.Fresh();
-			new WB_WebService.WB_Server().Reset();
+			Host("start");
+			// Waits until the WB service answers through the host.
+			for (int i = 0; i < 300; i++)
+				try
+				{
+					new Teacher.WB_WebService.WB_Server().getNewFigure(0, 0);
+					return;
+				}
+				catch (WebException)
+				{
+					Thread.Sleep(100);
+				}
+		}
+
+		public void Dispose()
+		{
+			Host("stop");
+		}
+
+		static void Host(string command, [CallerFilePath] string source = "")
+		{
+			Process.Start("bash", "\"" + Path.Combine(Path.GetDirectoryName(source), "..", command) + "\"").WaitForExit();
 		}
 
 		static object Field(object owner, string name)
@@ -78,6 +102,14 @@ namespace Tests
 				Assert.Single(StrokesOf(teacher));
 				Assert.Equal("Larkin$Amy", new WB_WebService.WB_Server().GetMemberList(1));
 			}
+		}
+
+		[Fact]
+		public void ABoardMadeThroughTheHostBeforeAWindowsOwnGetsAnotherId()
+		{
+			int first = new Teacher.WB_WebService.WB_Server().IntializeWB("Ben", "Art");
+			using (WBInk teacher = new WBInk("Larkin", "Math"))
+				Assert.NotEqual(first, (int)Field(teacher, "wbID"));
 		}
 
 		[Fact]

@@ -454,8 +454,8 @@ namespace Teacher
 			// The timer stays off while the service calls run, so a slow reply cannot start a
 			// second tick that reads the same messages twice.
 			timer1.Enabled = false;
-			WB_WebService.WB_Server.WB_Struct updatedWB = WBService.UpdateWBMsg(wbID, wbMsgID);
-			WB_WebService.WB_Server.WBFigure_Struct figure = WBService.getNewFigure(wbID, figureIndex);
+			WB_WebService.WB_Struct updatedWB = WBService.UpdateWBMsg(wbID, wbMsgID);
+			WB_WebService.WBFigure_Struct figure = WBService.getNewFigure(wbID, figureIndex);
 			// A figureIndex of -1 means the service has no newer picture than the one at
 			// figureIndex.
 			if(figure.figureIndex != -1)
