@@ -12,7 +12,7 @@ namespace Tests
 		public LoginTests()
 		{
 			Db.Fresh();
-			service.destroy();
+			service.destroy("teacher");
 		}
 
 		[Fact]
@@ -41,10 +41,15 @@ namespace Tests
 			Login.Login.UserList[] list = service.GetUserList();
 			Assert.Contains(list, u => u.UserID == "Amy" && u.online);
 			Assert.Contains(list, u => u.UserID == "Ben" && !u.online);
+			service.logout("Nobody");
+			service.ack("Nobody");
 			service.logout("Larkin");
 			Assert.Equal(2, service.login("Ben", "ben"));
-			service.destroy();
+			service.destroy("amy");
+			Assert.Equal(1, service.online_Num());
+			service.destroy("teacher");
 			Assert.Equal(0, service.online_Num());
+			service.logout("Amy");
 		}
 	}
 
@@ -143,11 +148,14 @@ namespace Tests
 			Assert.True(service.AddQuizSch(Question(1, "")));
 			Assert.True(service.AddQuizSch(Question(2, "")));
 			Assert.Equal(new[] { 1, 2 }, service.GetQuizSch(0, 1).Select(q => q.TimeNum));
+			QuizData otherClass = Question(1, "");
+			otherClass.ClassID = 2;
+			Assert.True(service.AddQuizSch(otherClass));
 			Assert.True(service.AddQuizSch(Question(1, "")));
 			QuizData later = service.GetQuizSch(2, 1).Single();
 			Assert.Equal("a", later.Question);
 			Assert.Equal(3, later.TimeNum);
-			Assert.Null(service.GetQuizSch(0, 2));
+			Assert.Equal(1, service.GetQuizSch(0, 2).Single().TimeNum);
 		}
 
 		[Fact]
@@ -192,8 +200,15 @@ namespace Tests
 			service.Reset();
 		}
 
+		// How many times this process has the WB database open.
+		static int OpenFiles()
+		{
+			System.Diagnostics.Process ls = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("ls", "-l /proc/" + System.Diagnostics.Process.GetCurrentProcess().Id + "/fd/") { RedirectStandardOutput = true, UseShellExecute = false });
+			return ls.StandardOutput.ReadToEnd().Split('\n').Count(line => line.EndsWith(System.IO.Path.Combine(System.Environment.GetEnvironmentVariable("INETPUB"), "wb.mdb")));
+		}
+
 		[Fact]
-		public void BoardsAreListedFromAnIndexAndResetNumbersAfresh()
+		public void BoardsAreListedFromAnIndexAndNumberedOnAfterReset()
 		{
 			Assert.Equal(1, service.IntializeWB("Larkin", "Math"));
 			Assert.Equal(2, service.IntializeWB("Amy", "Art"));
@@ -201,8 +216,9 @@ namespace Tests
 			WB_WebService.WB_Server.WBInfor_Struct board = service.UpdateWB(1).Single();
 			Assert.Equal(new object[] { 2, "Amy", "Art" }, new object[] { board.wbID, board.activator, board.wbName });
 			Assert.Equal(-1, service.UpdateWB(2).Single().wbID);
+			Assert.Equal(0, OpenFiles());
 			service.Reset();
-			Assert.Equal(1, service.IntializeWB("Larkin", "Again"));
+			Assert.Equal(3, service.IntializeWB("Larkin", "Again"));
 		}
 
 		[Fact]
@@ -213,6 +229,7 @@ namespace Tests
 			service.JoinWB(id, "Amy");
 			service.JoinWB(id, "Larkin");
 			Assert.Equal("Larkin$Amy", service.GetMemberList(id));
+			Assert.Equal(0, OpenFiles());
 		}
 
 		[Fact]
@@ -242,6 +259,7 @@ namespace Tests
 			Assert.Equal(2, figure.figureIndex);
 			Assert.Equal(new byte[] { 2 }, figure.image);
 			Assert.Equal(-1, service.getNewFigure(1, 2).figureIndex);
+			Assert.Equal(0, OpenFiles());
 		}
 	}
 }

@@ -39,7 +39,7 @@ namespace Login
 		  myAdapter=new System.Data.OleDb.OleDbDataAdapter(sqlCmd,myConnection);
 		  myAdapter.Fill(dataSet,"data1");
 		  myDataTable=dataSet.Tables["data1"];
-	   for(i=0;i<myDataTable.Rows.Count;i++)
+	   for(i=0;i<myDataTable.Rows.Count&&i<UserNum;i++)
 		   {
 		   US[i].UserID=string.Copy(myDataTable.Rows[i][1].ToString());
 		   US[i].LastAck=0;
@@ -56,7 +56,7 @@ namespace Login
    DateTime system_time=DateTime.Now;
  t=system_time.Hour*60*60+system_time.Minute*60+system_time.Second;
 	 for(i=0;i<UserNum;i++)
-		 if((t-US[i].LastAck)>TimeOut)
+		 if((t-US[i].LastAck+86400)%86400>TimeOut)
 			 UL[i].online=false;
          else 
 			 UL[i].online=true;
@@ -66,7 +66,7 @@ namespace Login
  {
    int i;
 	 for(i=0;i<UserNum;i++)
-     if(US[i].UserID.Equals(id))
+     if(id!=null&&id.Equals(US[i].UserID))
 		break;
      return i;
  }
@@ -124,7 +124,7 @@ namespace Login
 					 i=LoadUSUL();
 					teacherOn=true;
 				}
-               if(teacherOn==false)
+               if(teacherOn==false||index(UserID)==UserNum)
 				   return 2;
 			   else if(!UserID.Equals(TeacherName)&&(UL[index(UserID)].online))
 				   return 3;
@@ -156,6 +156,8 @@ namespace Login
 		[WebMethod]
 		public void logout(string UserID)
 		{
+			if(index(UserID)==UserNum)
+				return;
 			UL[index(UserID)].online=false;
 			if(UserID.Equals(TeacherName))
 				teacherOn=false;
@@ -164,14 +166,23 @@ namespace Login
 		public void ack(string UserID)
 		{
 			DateTime system_time=DateTime.Now;
+			if(index(UserID)==UserNum)
+				return;
 			US[index(UserID)].LastAck=system_time.Hour*60*60+system_time.Minute*60+system_time.Second;
 			if(UserID.Equals(TeacherName))
 				this.MaintainUL();
 		}
      [WebMethod]
-     public void destroy()
+     public void destroy(string TeacherPW)
      {
 		  int i;
+		  // Only the teacher, by her password, may end the class.
+		  System.Data.DataSet dataSet=new System.Data.DataSet();
+		  myAdapter=new System.Data.OleDb.OleDbDataAdapter("SELECT * from data1 where UserID=?  and UserPW=?",new System.Data.OleDb.OleDbConnection(connStr));
+		  myAdapter.SelectCommand.Parameters.AddWithValue("?",TeacherName);
+		  myAdapter.SelectCommand.Parameters.AddWithValue("?",TeacherPW ?? "");
+		  if(myAdapter.Fill(dataSet,"data1")!=1)
+			  return;
 		  for( i=0;i<UserNum;i++)
 		  {
 			  UL[i].UserID=string.Copy("");

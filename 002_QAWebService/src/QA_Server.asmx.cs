@@ -455,7 +455,7 @@ namespace QA_WebService
 			dbDa.Fill(dbDset, "Q_A");
 			conn.Close();
 			
-			return (byte[])dbDset.Tables["Q_A"].Rows[0][0];
+			return dbDset.Tables["Q_A"].Rows.Count == 0 ? null : dbDset.Tables["Q_A"].Rows[0][0] as byte[];
 		}
 	}
 }

@@ -59,7 +59,8 @@ namespace Quiz_WebService
 			comm.Parameters.Add ("@p3",System.Data.OleDb.OleDbType.VarWChar).Value=Ans.QuizGroup;
 			comm.Parameters.Add ("@p4",System.Data.OleDb.OleDbType.Integer).Value=Ans.Num;	
 			comm.Parameters.Add ("@p5",System.Data.OleDb.OleDbType.VarWChar).Value=Ans.StudentID;
-			System.Data.OleDb.OleDbDataReader dataReader = comm.ExecuteReader();
+			System.Data.OleDb.OleDbDataReader dataReader;
+			try { dataReader = comm.ExecuteReader(); } catch { Conn.Close (); throw; }
 			dataReader.Close ();
 			try
 			{	//Insert Questions
@@ -196,7 +197,8 @@ namespace Quiz_WebService
 			comm.Parameters.Add ("@p2",System.Data.OleDb.OleDbType.VarWChar).Value=Data.QuizGroup;
 			comm.Parameters.Add ("@p3",System.Data.OleDb.OleDbType.Integer).Value=Data.Num;				
 			comm.Parameters.Add ("@p4",System.Data.OleDb.OleDbType.VarWChar).Value=Data.ClassID;
-			System.Data.OleDb.OleDbDataReader dataReader = comm.ExecuteReader();
+			System.Data.OleDb.OleDbDataReader dataReader;
+			try { dataReader = comm.ExecuteReader(); } catch { Conn.Close (); throw; }
 			try{
 				if (dataReader.Read())
 				{
@@ -211,12 +213,13 @@ namespace Quiz_WebService
 					else
 						MaxOrd = 0;
 					dataReader.Close();
-					sqlcommand = "update QuizSch SET TimeNum = ? where OwnerID=? and QuizGroup=? and Num=? ";
+					sqlcommand = "update QuizSch SET TimeNum = ? where OwnerID=? and QuizGroup=? and Num=? and ClassID=?";
 					comm = new System.Data.OleDb.OleDbCommand(sqlcommand,Conn);
 					comm.Parameters.Add ("@p1",System.Data.OleDb.OleDbType.Integer).Value=MaxOrd+1;
 					comm.Parameters.Add ("@p2",System.Data.OleDb.OleDbType.VarWChar).Value=Data.OwnerID;
 					comm.Parameters.Add ("@p3",System.Data.OleDb.OleDbType.VarWChar).Value=Data.QuizGroup;
 					comm.Parameters.Add ("@p4",System.Data.OleDb.OleDbType.Integer).Value=Data.Num;				
+					comm.Parameters.Add ("@p5",System.Data.OleDb.OleDbType.Integer).Value=Data.ClassID;
 					dataReader = comm.ExecuteReader();
 					dataReader.Close ();
 				}

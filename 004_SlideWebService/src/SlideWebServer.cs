@@ -47,7 +47,8 @@ namespace SlideWebService
 			OleDbCommand cmd = new OleDbCommand(q,conn);
 			cmd.Parameters.Add("@p1", OleDbType.Integer).Value = ClassID;
 
-			OleDbDataReader reader = cmd.ExecuteReader();
+			OleDbDataReader reader;
+			try { reader = cmd.ExecuteReader(); } catch { conn.Close(); throw; }
 			try
 			{
 				// Only the first matching row is read.
@@ -93,8 +94,8 @@ namespace SlideWebService
 			cmd.Parameters.Add("@p3", OleDbType.Integer).Value = Type;
 			cmd.Parameters.Add("@p4", OleDbType.Integer).Value = ClassID;
 			
-			cmd.ExecuteReader().Close();
-			conn.Close();
+			try { cmd.ExecuteReader().Close(); }
+			finally { conn.Close(); }
 		}
 
 		public struct SlideData

@@ -72,16 +72,22 @@ namespace WB_WebService
 		{
 			OleDbConnection cn=new OleDbConnection(ConnStr);
 			cn.Open();
-			nextWBID++;
-			string sql="Insert INTO WBInfor (wbID,activator,wbName,memberList) VALUES ("+nextWBID+",@activator,@wbName,@memberList)";
+			// After a restart or Reset the numbers go on from the highest board already stored.
+			if(nextWBID==0)
+			{
+				object maxID=new OleDbCommand("SELECT MAX(wbID) FROM WBInfor",cn).ExecuteScalar();
+				System.Threading.Interlocked.CompareExchange(ref nextWBID,maxID is DBNull?0:Convert.ToInt32(maxID),0);
+			}
+			int wbID=System.Threading.Interlocked.Increment(ref nextWBID);
+			string sql="Insert INTO WBInfor (wbID,activator,wbName,memberList) VALUES ("+wbID+",@activator,@wbName,@memberList)";
 			
 			OleDbCommand cmd=new OleDbCommand(sql,cn);
 			cmd.Parameters.Add("@activator",OleDbType.VarWChar).Value=activator;
 			cmd.Parameters.Add("@wbName",OleDbType.VarWChar).Value=wbName;
 			cmd.Parameters.Add("@memberList",OleDbType.VarWChar).Value=activator;
-			cmd.ExecuteNonQuery();
-			cn.Close();
-			return nextWBID;
+			try { cmd.ExecuteNonQuery(); }
+			finally { cn.Close(); }
+			return wbID;
 		}
 
 		[WebMethod]
@@ -96,8 +102,8 @@ namespace WB_WebService
 			para.Value=image;
 			cmd.Parameters.Add(para);
 			
-			cmd.ExecuteNonQuery();
-			cn.Close();
+			try { cmd.ExecuteNonQuery(); }
+			finally { cn.Close(); }
 		}
  
 		[WebMethod]
@@ -109,7 +115,8 @@ namespace WB_WebService
 			cn.Open();
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
 			DataSet ds=new DataSet();
-			da.Fill(ds,"wbFigure");
+			try { da.Fill(ds,"wbFigure"); }
+			finally { cn.Close(); }
 
 			WBFigure_Struct tmpFig=new WBFigure_Struct();
 			
@@ -138,7 +145,8 @@ namespace WB_WebService
 			
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
 			DataSet ds=new DataSet();
-			da.Fill(ds,"WBInfor");
+			try { da.Fill(ds,"WBInfor"); }
+			finally { cn.Close(); }
 
 			DataTable tab=ds.Tables["WBInfor"];
 			
@@ -193,6 +201,7 @@ namespace WB_WebService
 				DataSet daU=ds.GetChanges(DataRowState.Modified);
 				da.Update(daU,"WBInfor");
 			}
+			cn.Close();
 		}
 
 		[WebMethod]
@@ -204,7 +213,8 @@ namespace WB_WebService
 			
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
 			DataSet ds=new DataSet();
-			da.Fill(ds,"WBInfor");
+			try { da.Fill(ds,"WBInfor"); }
+			finally { cn.Close(); }
 
 			return ((string)(ds.Tables["WBInfor"].Rows[0][0]));
 		}
@@ -280,8 +290,8 @@ namespace WB_WebService
 			cmd.Parameters.Add(param4);
 			cmd.Parameters.Add(param5);
 
-			cmd.ExecuteNonQuery();
-			cn.Close();
+			try { cmd.ExecuteNonQuery(); }
+			finally { cn.Close(); }
 		}
 
 		[WebMethod]

@@ -60,11 +60,13 @@ namespace System.Data.OleDb
 		public override void Cancel() { }
 		public override void Prepare() { }
 		protected override DbParameter CreateDbParameter() => new OleDbParameter();
-		public override int ExecuteNonQuery() => ToSqlite().ExecuteNonQuery();
-		public override object ExecuteScalar() => ToSqlite().ExecuteScalar();
+		// Each SQLite command is disposed when it is done, so that closing the connection closes its file.
+		public override int ExecuteNonQuery() { using (SqliteCommand command = ToSqlite()) return command.ExecuteNonQuery(); }
+		public override object ExecuteScalar() { using (SqliteCommand command = ToSqlite()) return command.ExecuteScalar(); }
 		// As in Jet, INSERT, UPDATE and DELETE run through a reader too.
-		public new OleDbDataReader ExecuteReader() => new OleDbDataReader(ToSqlite().ExecuteReader());
-		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => new OleDbDataReader(ToSqlite().ExecuteReader(behavior));
+		public new OleDbDataReader ExecuteReader() => ExecuteReader(CommandBehavior.Default);
+		public new OleDbDataReader ExecuteReader(CommandBehavior behavior) { SqliteCommand command = ToSqlite(); return new OleDbDataReader(command.ExecuteReader(behavior), command); }
+		protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => ExecuteReader(behavior);
 
 		// Jet binds parameters by position, whatever their names: each ? or @name mark takes the next one.
 		SqliteCommand ToSqlite()
@@ -140,8 +142,9 @@ namespace System.Data.OleDb
 	public sealed class OleDbDataReader : DbDataReader
 	{
 		readonly DbDataReader reader;
+		readonly SqliteCommand command;
 
-		internal OleDbDataReader(DbDataReader reader) { this.reader = reader; }
+		internal OleDbDataReader(DbDataReader reader, SqliteCommand command) { this.reader = reader; this.command = command; }
 
 		// Jet's integers are 32-bit and the code casts (int)row[i]: SQLite's 64-bit columns fill as Int32.
 		public override Type GetFieldType(int i) { Type type = reader.GetFieldType(i); return type == typeof(long) ? typeof(int) : type; }
@@ -170,7 +173,7 @@ namespace System.Data.OleDb
 		public override bool IsDBNull(int i) => reader.IsDBNull(i);
 		public override bool NextResult() => reader.NextResult();
 		public override bool Read() => reader.Read();
-		public override void Close() => reader.Close();
+		public override void Close() { reader.Close(); command.Dispose(); }
 		public override int Depth => reader.Depth;
 		public override int FieldCount => reader.FieldCount;
 		public override bool HasRows => reader.HasRows;
