@@ -95,12 +95,25 @@ namespace Tests
 			{
 				teacher.Show();
 				student.Show();
+				// A poll that can't reach the service leaves the timer running.
+				Teacher.WB_WebService.WB_Server service = (Teacher.WB_WebService.WB_Server)Field(student, "WBService");
+				string url = service.Url;
+				service.Url = "http://127.0.0.1:1/";
+				typeof(WBInk).GetMethod("timer1_Tick", Hidden).Invoke(student, new object[] { null, EventArgs.Empty });
+				service.Url = url;
+				Assert.True(((System.Windows.Forms.Timer)Field(student, "timer1")).Enabled);
 				Drag(teacher, Line);
 				Poll(() => StrokesOf(student).Count > 0 && (int)Field(teacher, "wbMsgID") == 1);
 				Assert.Equal(Line, Assert.Single(StrokesOf(student)).GetPoints());
 				Assert.Equal(1, (int)Field(teacher, "wbMsgID"));
 				Assert.Single(StrokesOf(teacher));
 				Assert.Equal("Larkin$Amy", new WB_WebService.WB_Server().GetMemberList(1));
+				// The eraser's stroke reaches the other window in white.
+				ToolBar toolBar = (ToolBar)Field(teacher, "toolBar1");
+				typeof(WBInk).GetMethod("toolBar1_ButtonClick", Hidden).Invoke(teacher, new object[] { toolBar, new ToolBarButtonClickEventArgs(toolBar.Buttons[4]) });
+				Drag(teacher, Line);
+				Poll(() => StrokesOf(student).Count > 1);
+				Assert.Equal(Color.White.ToArgb(), StrokesOf(student)[1].DrawingAttributes.Color.ToArgb());
 			}
 		}
 

@@ -291,11 +291,15 @@ namespace Teacher
 			stream.Position = 0;
 			byte[] data = stream.ToArray();
 			WBService.uploadFigure(wbID, figureIndex, data);
-			inkPicture1.Image = Image.FromFile(strFileName);
+			// A copy is shown, so the file is not held open.
+			inkPicture1.Image = new Bitmap(bitmap1);
+			bitmap1.Dispose();
 		}
 
 		private void inkPicWB_Stroke(object sender, InkCollectorStrokeEventArgs e)
 		{
+			if(erase)
+				e.Stroke.DrawingAttributes.Color = Color.White;
 			Point[] points = e.Stroke.GetPoints();
 			Color color = e.Stroke.DrawingAttributes.Color;
 			MemoryStream dataStream = null;
@@ -377,7 +381,7 @@ namespace Teacher
 					if(saveFileDialog1.ShowDialog() == DialogResult.OK)
 					{
 						strFileToSave = saveFileDialog1.FileName;
-						Thumbnail.Save(strFileToSave);						
+						using(Bitmap thumbnail = Thumbnail) thumbnail.Save(strFileToSave);						
 					}
 					break;
 				case 2: // draw 
@@ -400,9 +404,9 @@ namespace Teacher
 
 					break;
 				case 4: // eraser
-					inkPicture1.EditingMode = InkOverlayEditingMode.Delete;
-					// Point erase cuts away only the part of a stroke under the eraser, not the
-					// whole stroke.
+					// Delete mode raises no Stroke event, so the eraser draws ink that
+					// inkPicWB_Stroke turns white and sends with the erase flag.
+					inkPicture1.EditingMode = InkOverlayEditingMode.Ink;
 					inkPicture1.EraserMode = InkOverlayEraserMode.PointErase;
 					erase = true;
 					break;
@@ -454,8 +458,19 @@ namespace Teacher
 			// The timer stays off while the service calls run, so a slow reply cannot start a
 			// second tick that reads the same messages twice.
 			timer1.Enabled = false;
-			WB_WebService.WB_Struct updatedWB = WBService.UpdateWBMsg(wbID, wbMsgID);
-			WB_WebService.WBFigure_Struct figure = WBService.getNewFigure(wbID, figureIndex);
+			WB_WebService.WB_Struct updatedWB;
+			WB_WebService.WBFigure_Struct figure;
+			try
+			{
+				updatedWB = WBService.UpdateWBMsg(wbID, wbMsgID);
+				figure = WBService.getNewFigure(wbID, figureIndex);
+			}
+			catch(Exception)
+			{
+				// The service could not answer: this poll is skipped and the next tick asks again.
+				timer1.Enabled = true;
+				return;
+			}
 			// A figureIndex of -1 means the service has no newer picture than the one at
 			// figureIndex.
 			if(figure.figureIndex != -1)

@@ -127,7 +127,7 @@ namespace Microsoft.Ink
 		}
 
 		// The drag becomes a stroke drawn with the cursor's attributes; in Delete mode it is drawn in white
-		// over the ink it passes, as WBInk draws the erase strokes it receives.
+		// over the ink it passes, and, as in the SDK, no Stroke event is raised.
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
@@ -139,7 +139,8 @@ namespace Microsoft.Ink
 			if (EditingMode == InkOverlayEditingMode.Delete)
 				stroke.DrawingAttributes.Color = Color.White;
 			Invalidate();
-			Stroke?.Invoke(this, new InkCollectorStrokeEventArgs(stroke));
+			if (EditingMode == InkOverlayEditingMode.Ink)
+				Stroke?.Invoke(this, new InkCollectorStrokeEventArgs(stroke));
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
