@@ -12,7 +12,7 @@ namespace Microsoft.Ink
 	using System.IO;
 	using System.Windows.Forms;
 
-	public enum InkOverlayEditingMode { Ink, Delete }
+	public enum InkOverlayEditingMode { Ink }
 	public enum InkOverlayEraserMode { StrokeErase, PointErase }
 	public enum PersistenceFormat { Gif }
 	public enum InkClipboardFormats { Bitmap }
@@ -126,8 +126,7 @@ namespace Microsoft.Ink
 			base.OnMouseMove(e);
 		}
 
-		// The drag becomes a stroke drawn with the cursor's attributes; in Delete mode it is drawn in white
-		// over the ink it passes, and, as in the SDK, no Stroke event is raised.
+		// The drag becomes a stroke drawn with the cursor's attributes.
 		protected override void OnMouseUp(MouseEventArgs e)
 		{
 			base.OnMouseUp(e);
@@ -136,11 +135,8 @@ namespace Microsoft.Ink
 			Stroke stroke = Ink.CreateStroke(drag.ToArray());
 			drag = null;
 			stroke.DrawingAttributes = Cursors[0].DrawingAttributes.Clone();
-			if (EditingMode == InkOverlayEditingMode.Delete)
-				stroke.DrawingAttributes.Color = Color.White;
 			Invalidate();
-			if (EditingMode == InkOverlayEditingMode.Ink)
-				Stroke?.Invoke(this, new InkCollectorStrokeEventArgs(stroke));
+			Stroke?.Invoke(this, new InkCollectorStrokeEventArgs(stroke));
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
