@@ -108,7 +108,7 @@ namespace QA_WebService
 			string cmdStr;
 
 			cmdStr = "SELECT questionID, proposer, A_description, A_figure, A_Canvas "
-				+ "FROM Answers WHERE receiver=@receiver and classID=" + classID + "";
+				+ "FROM Answers WHERE receiver=@receiver and classID=" + classID;
 			OleDbDataAdapter dbDa = new OleDbDataAdapter(cmdStr, conn);
 			OleDbParameter paramReceiver = new OleDbParameter("@receiver", OleDbType.VarWChar);
 			paramReceiver.Value = receiver == null ? "" : receiver;
@@ -117,7 +117,7 @@ namespace QA_WebService
 			dbDa.Fill(dbDset, "Answers");
 
 			cmdStr = "SELECT questionID, proposer, Q_description, Q_figure, Q_Canvas "
-				+ "FROM Questions WHERE receiver=@receiver and classID=" + classID + "";
+				+ "FROM Questions WHERE receiver=@receiver and classID=" + classID;
 			dbDa = new OleDbDataAdapter(cmdStr, conn);
 			paramReceiver = new OleDbParameter("@receiver", OleDbType.VarWChar);
 			paramReceiver.Value = receiver == null ? "" : receiver;
@@ -223,7 +223,7 @@ namespace QA_WebService
 			AskQ_Struct[] askQ_struct;
 			OleDbConnection conn = new OleDbConnection(ConnStr);
 			string cmdStr = "SELECT questionID, proposer, Q_description, Q_figure, Q_Canvas, vote_count "
-				+ "FROM PublicQuestions WHERE classID=" + classID + "";
+				+ "FROM PublicQuestions WHERE classID=" + classID;
 
 			conn.Open();
 			OleDbDataAdapter dbDa_Q = new OleDbDataAdapter(cmdStr, conn);
@@ -268,7 +268,7 @@ namespace QA_WebService
 			OleDbConnection conn = new OleDbConnection(ConnStr);
 			conn.Open();
 			string cmdStr = "SELECT questionID, vote_count "
-				+ "FROM PublicQuestions WHERE classID=" + classID + "";
+				+ "FROM PublicQuestions WHERE classID=" + classID;
 			OleDbDataAdapter dbDa = new OleDbDataAdapter(cmdStr, conn);
 			DataSet dbDset= new DataSet();
 			dbDa.Fill(dbDset, "PublicQuestions");
@@ -362,14 +362,12 @@ namespace QA_WebService
 			OleDbConnection conn = new OleDbConnection(ConnStr);
 			conn.Open();
 
-			string cmdStr = "SELECT reply_count FROM Questions WHERE questionID=" + questionID 
-				          + "";
+			string cmdStr = "SELECT reply_count FROM Questions WHERE questionID=" + questionID;
 			OleDbDataAdapter dbDa = new OleDbDataAdapter(cmdStr, conn);
 			DataSet dbDset= new DataSet();
 			dbDa.Fill(dbDset, "Reply");
 			
-			cmdStr = "UPDATE Questions SET reply_count=@reply WHERE questionID=" + questionID
-				   + "";
+			cmdStr = "UPDATE Questions SET reply_count=@reply WHERE questionID=" + questionID;
 			OleDbCommand cmd = new OleDbCommand(cmdStr, conn);
 			OleDbParameter param1 = new OleDbParameter("@reply", OleDbType.Integer);
 			param1.Value = (int)dbDset.Tables["Reply"].Rows[0][0]+1;
@@ -419,14 +417,12 @@ namespace QA_WebService
 			OleDbConnection conn = new OleDbConnection(ConnStr);
 			conn.Open();
 
-			string cmdStr = "SELECT vote_count FROM PublicQuestions WHERE questionID=" + questionID 
-				          + "";
+			string cmdStr = "SELECT vote_count FROM PublicQuestions WHERE questionID=" + questionID;
 			OleDbDataAdapter dbDa = new OleDbDataAdapter(cmdStr, conn);
 			DataSet dbDset= new DataSet();
 			dbDa.Fill(dbDset, "Vote");
 			
-			cmdStr = "UPDATE PublicQuestions SET vote_count=@vote WHERE questionID=" + questionID
-				   + "";
+			cmdStr = "UPDATE PublicQuestions SET vote_count=@vote WHERE questionID=" + questionID;
 			OleDbCommand cmd = new OleDbCommand(cmdStr, conn);
 			OleDbParameter param1 = new OleDbParameter("@vote", OleDbType.Integer);
 			param1.Value = (int)dbDset.Tables["Vote"].Rows[0][0]+1;
@@ -447,7 +443,7 @@ namespace QA_WebService
 				table = "A_Canvas";
 
 			string cmdStr;
-			cmdStr = "SELECT " + table + " FROM Q_A WHERE questionID=" + questionID + "";
+			cmdStr = "SELECT " + table + " FROM Q_A WHERE questionID=" + questionID;
 
 			conn.Open();
 			OleDbDataAdapter dbDa = new OleDbDataAdapter(cmdStr, conn);

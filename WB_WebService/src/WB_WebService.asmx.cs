@@ -110,7 +110,7 @@ namespace WB_WebService
 		public WBFigure_Struct getNewFigure(int wbID,int Index)
 		{
 		OleDbConnection cn=new OleDbConnection(ConnStr);
-			string sql="SELECT figureIndex,myFigure FROM wbFigure WHERE figureIndex>"+Index+" and wbID="+wbID+"";
+			string sql="SELECT figureIndex,myFigure FROM wbFigure WHERE figureIndex>"+Index+" and wbID="+wbID;
 			
 			cn.Open();
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
@@ -176,18 +176,18 @@ namespace WB_WebService
 		{
 			OleDbConnection cn=new OleDbConnection(ConnStr);
 			cn.Open();
-			string sql="SELECT memberList FROM WBInfor WHERE wbID="+wbID+"";
+			string sql="SELECT memberList FROM WBInfor WHERE wbID="+wbID;
 			
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
 			DataSet ds=new DataSet();
 			da.Fill(ds,"WBInfor");
 
 			DataTable tab=ds.Tables["WBInfor"];
-			da.UpdateCommand=new OleDbCommand("UPDATE WBInfor SET memberList=? WHERE wbID="+wbID+"",cn);
+			da.UpdateCommand=new OleDbCommand("UPDATE WBInfor SET memberList=? WHERE wbID="+wbID,cn);
 			da.UpdateCommand.Parameters.Add("@memberList",OleDbType.VarChar,((string)(tab.Rows[0][0])).Length+member.Length+1,"memberList");
 			
 			bool flag=false;
-			string[] name=((string)(tab.Rows[0][0])).Split((char)'$');
+			string[] name=((string)(tab.Rows[0][0])).Split('$');
 			foreach(string i in name)
 				if(i.CompareTo(member)==0)
 				{
@@ -209,7 +209,7 @@ namespace WB_WebService
 		{
 			OleDbConnection cn=new OleDbConnection(ConnStr);
 			cn.Open();
-			string sql="SELECT memberList FROM WBInfor WHERE wbID="+wbID+"";
+			string sql="SELECT memberList FROM WBInfor WHERE wbID="+wbID;
 			
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
 			DataSet ds=new DataSet();
@@ -224,7 +224,7 @@ namespace WB_WebService
 		{
 			WB_Struct wbData=new WB_Struct();
 			OleDbConnection cn=new OleDbConnection(ConnStr);
-			string sql="SELECT  wbMsg,wbCol,width,erase,myguid,wbMsgID FROM WBContent WHERE wbID="+wbID+" and wbMsgID>"+wbMsgID+"";
+			string sql="SELECT  wbMsg,wbCol,width,erase,myguid,wbMsgID FROM WBContent WHERE wbID="+wbID+" and wbMsgID>"+wbMsgID;
 			
 			OleDbDataAdapter da=new OleDbDataAdapter(sql,cn);
 			DataSet ds=new DataSet();
@@ -275,7 +275,7 @@ namespace WB_WebService
 			OleDbParameter param1=new OleDbParameter("@wbMsg",OleDbType.Binary);
 			OleDbParameter param2=new OleDbParameter("@wbCol",OleDbType.Binary);
 			OleDbParameter param3=new OleDbParameter("@width",OleDbType.Integer);
-			OleDbParameter param4=new OleDbParameter("@width",OleDbType.Boolean);
+			OleDbParameter param4=new OleDbParameter("@erase",OleDbType.Boolean);
 			OleDbParameter param5=new OleDbParameter("@guid",OleDbType.VarChar);
 
 			param1.Value=wbMsg;
