@@ -111,7 +111,6 @@ namespace Login
 			System.Data.DataSet dataSet=new System.Data.DataSet();
 			myConnection=new System.Data.OleDb.OleDbConnection(connStr);
 			string sqlCmd="SELECT * from data1 where UserID=?  and UserPW=?";
-			int i;
 			myAdapter=new System.Data.OleDb.OleDbDataAdapter(sqlCmd,myConnection);
 			myAdapter.SelectCommand.Parameters.AddWithValue("?",UserID ?? "");
 			myAdapter.SelectCommand.Parameters.AddWithValue("?",UserPW ?? "");
@@ -121,7 +120,7 @@ namespace Login
 			{
 				if(UserID.Equals(TeacherName))
 				{
-					 i=LoadUSUL();
+					 LoadUSUL();
 					teacherOn=true;
 				}
                if(teacherOn==false||index(UserID)==UserNum)

@@ -17,7 +17,7 @@ namespace SlideWebService
 			InitializeComponent();
 		}
 
-		const string ConnStr = "Provider=Microsoft.Jet.OLEDB.4.0" + ";" +
+		const string ConnStr = "Provider=Microsoft.Jet.OLEDB.4.0;" +
 			"Data Source=C:\\InetPub\\Slide.mdb";
 
 		private IContainer components = null;

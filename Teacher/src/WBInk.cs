@@ -263,13 +263,11 @@ namespace Teacher
 		{
 			get
 			{
-				byte[] bits;
 				// The GIF holds only the ink strokes. A loaded background picture is not part of
 				// it.
-				bits = inkPicture1.Ink.Save(PersistenceFormat.Gif);
+				byte[] bits = inkPicture1.Ink.Save(PersistenceFormat.Gif);
 				MemoryStream stream = new MemoryStream(bits, 0, bits.Length);
-				Bitmap thumbnail = new Bitmap(stream);
-				return thumbnail;
+				return new Bitmap(stream);
 			}
 		}
 
@@ -281,10 +279,8 @@ namespace Teacher
 			figureIndex++;
 			if(strFileName == null)
 				return;
-			Bitmap bitmap1 = null;
-			bitmap1 = new Bitmap(strFileName);
-			MemoryStream stream = null;
-			stream = new MemoryStream();
+			Bitmap bitmap1 = new Bitmap(strFileName);
+			MemoryStream stream = new MemoryStream();
 
 			// The picture is always uploaded as PNG, whatever the file's own format.
 			bitmap1.Save(stream, ImageFormat.Png);
@@ -526,7 +522,7 @@ namespace Teacher
 						MemoryStream stream2 = new MemoryStream();
 						stream2.Write(col[j], 0, col[j].Length);
 						stream2.Position = 0;
-						Color cal = Color.FromArgb(new BinaryReader(stream2).ReadInt32());
+						Color color = Color.FromArgb(new BinaryReader(stream2).ReadInt32());
 						stream2.Close();
 					
 						// Erase strokes from others are drawn in white over the old ink, not
@@ -534,7 +530,7 @@ namespace Teacher
 						if(erase[j])
 							strk.DrawingAttributes.Color = Color.White;
 						else
-							strk.DrawingAttributes.Color = cal;
+							strk.DrawingAttributes.Color = color;
 					
 						strk.DrawingAttributes.Width = width[j];
 						//Like AddStroke
